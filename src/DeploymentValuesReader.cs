@@ -383,7 +383,7 @@ namespace TrackIt.Deployment.Common
 			deploymentValues.ShareName = trackItCfgIniWrapper.GetINIValue("ServerLocation", "ShareName");
 			// This must run after ReadServerHostName because it builds the UNC path from
 			// ServerHostName. For example, host "HD01" with share "TrackIt" gives \\HD01\TrackIt.
-			deploymentValues.ShareDirectory = new DirectoryInfo(@"\\" + deploymentValues.ServerHostName + Path.DirectorySeparatorChar + deploymentValues.ShareName);
+			deploymentValues.ShareDirectory = new DirectoryInfo(@"\\" + deploymentValues.ServerHostName + @"\" + deploymentValues.ShareName);
 
 			string clientSetupRoot = trackItCfgIniWrapper.GetINIValue("ApplicationConfiguration", "ShareInstallPath");
 

@@ -24,8 +24,8 @@ namespace TrackIt.Deployment.Common
         }
         private String MajorNumberString
         {
-            // The zero padding keeps ordinal string order the same as numeric order: major is
-            // padded to 2 digits, revision to 3 and build to 4; minor is not padded.
+            // The zero padding keeps ordinal string order the same as numeric order: major and
+            // minor are padded to 2 digits, revision to 3 and build to 4.
             get { return _majorNumber.ToString("00"); }
         }
 
@@ -37,7 +37,7 @@ namespace TrackIt.Deployment.Common
         }
         private String MinorNumberString
         {
-            get { return _minorNumber.ToString("0"); }
+            get { return _minorNumber.ToString("00"); }
         }
 
         private int _revisionNumber;
@@ -290,8 +290,7 @@ namespace TrackIt.Deployment.Common
         {		 
             if (other == null)
                 return 1;
-            // The comparison is ordinal on the padded sort string, so a minor number of 10 or more
-            // sorts wrongly next to a single-digit one.
+            // The comparison is on the padded sort string, so it follows numeric order.
             return (this.VersionNameSortString.CompareTo(other.VersionNameSortString));
         }
 
