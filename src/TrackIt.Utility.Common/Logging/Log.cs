@@ -48,7 +48,7 @@ namespace TrackIt.Utility.Common.Logging
             string message = args != null && args.Length > 0 ? String.Format(format, args) : format;
             string line = level + (category != null ? " [" + category.Name + "]" : String.Empty) + " " + message;
             if (exception != null)
-                line += " " + exception;
+                line += " " + exception.GetType().FullName + ": " + exception.Message;
 
             Console.Error.WriteLine(line);
         }
