@@ -19,6 +19,7 @@ namespace TrackIt.Deployment.Common.Tests
             work.Write(@"Catalog\Release1\Readme.txt", "1");
             work.Write(@"Catalog\Release2\From-Release1\Server\a.txt", "a");
             work.Write(@"Catalog\Release2\From-Release1\Server\Nested\b.txt", "b");
+            Directory.CreateDirectory(work.PathOf("VersionInfos"));
             WriteVersionInfo(work, new ProductVersionInfo(9, 0, 0, 100, "TrackIt", "Release1", ReleaseType.MajorRelease, 0));
             WriteVersionInfo(work, new ProductVersionInfo(0, 0, 0, 0, "TrackIt", "Release2", ReleaseType.ServicePack, 1));
             WriteVersionInfo(work, new ProductVersionInfo(8, 0, 0, 1, "TrackIt", "ReleaseX", ReleaseType.MajorRelease, 0));
@@ -33,7 +34,6 @@ namespace TrackIt.Deployment.Common.Tests
 
         private static void WriteVersionInfo(Installation work, ProductVersionInfo versionInfo)
         {
-            work.Write(@"VersionInfos\" + versionInfo.ReleaseName + ".xml", "");
             using (FileStream stream = File.Create(work.PathOf(@"VersionInfos\" + versionInfo.ReleaseName + ".xml")))
             {
                 new XmlSerializer(typeof(ProductVersionInfo)).Serialize(stream, versionInfo);
