@@ -51,10 +51,18 @@ namespace TrackIt.Deployment.Common
             // The temporary directory is owned by the returned catalog and removed when that
             // catalog is disposed.
             TemporaryDirectory temporaryDirectory = TemporaryDirectory.Create();
-            ArchiveUtility.ExtractZipFile(temporaryDirectory.Directory.FullName, _packageFile.FullName);
-            // Extracted files may be read-only; clearing the flag keeps later copy and cleanup
-            // steps from failing.
-            RemoveReadOnlyAttribute(temporaryDirectory.Directory);
+            try
+            {
+                ArchiveUtility.ExtractZipFile(temporaryDirectory.Directory.FullName, _packageFile.FullName);
+                // Extracted files may be read-only; clearing the flag keeps later copy and cleanup
+                // steps from failing.
+                RemoveReadOnlyAttribute(temporaryDirectory.Directory);
+            }
+            catch
+            {
+                temporaryDirectory.Dispose();
+                throw;
+            }
 
             DeploymentCatalog deploymentCatalog = new DeploymentCatalog(temporaryDirectory);
             return deploymentCatalog;
@@ -105,9 +113,9 @@ namespace TrackIt.Deployment.Common
         private static void PopulateVersionInfo(ProductVersionInfo versionInfo, FileInfo currentBuildVersionFile)
         {
             string content = File.ReadAllText(currentBuildVersionFile.FullName);
-            // The whole file text is used as is, so a trailing newline becomes part of the version
-            // name.
-            versionInfo.VersionNameString = content;
+            // Surrounding white space, such as the file's trailing newline, is not part of the
+            // version name.
+            versionInfo.VersionNameString = content.Trim();
         }
 
         private static void CopyVersionInfoToDeploymentCatalog(DirectoryInfo deploymentCatalogRoot, ProductVersionInfo versionInfo)

@@ -279,7 +279,7 @@ namespace TrackIt.Deployment.Common
 
         private void UpdateIniFileValues(IDictionary<string, string> valuesToReplace)
         {
-            UpdateIniFileValue(Path.Combine(_deploymentValues.LegacyServerRoot.FullName, "auditcfg.ini"), "LANG_ID", "LANG_ID", _deploymentValues.LanguageName);
+            UpdateIniFileValue(Path.Combine(_deploymentValues.LegacyServerRoot.FullName, "auditcfg.ini"), "LANG_ID", "LANG_ID", _deploymentValues.LanguageId);
             UpdateIniFileValue(Path.Combine(_deploymentValues.LegacyServerRoot.FullName, "trackit.cfg"), "Config", "RemoteID", _deploymentValues.ServerInstanceGuid);
             UpdateIniFileValue(Path.Combine(_deploymentValues.LegacyServerRoot.FullName, "trackit.cfg"), "Config", "RemoteInstallName", _deploymentValues.DomainAdminUserName);
             // The encrypted password is written wrapped in single quotes.

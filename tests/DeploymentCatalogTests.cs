@@ -11,10 +11,10 @@ namespace TrackIt.Deployment.Common.Tests
     {
         /// <summary>
         /// Packages a catalog of two releases, 9.0.0.100 (Release1) and the current build (Release2,
-        /// stamped 9.1.0.500), with update files for Release2 from Release1; the version info of
-        /// 8.0.0.1 has no release folder.
+        /// stamped with the build file's text, 9.1.0.500 by default), with update files for Release2
+        /// from Release1; the version info of 8.0.0.1 has no release folder.
         /// </summary>
-        private static DeploymentCatalogPackage Package(Installation work)
+        private static DeploymentCatalogPackage Package(Installation work, string buildFileText = "9.1.0.500\n")
         {
             work.Write(@"Catalog\Release1\Readme.txt", "1");
             work.Write(@"Catalog\Release2\From-Release1\Server\a.txt", "a");
@@ -23,7 +23,7 @@ namespace TrackIt.Deployment.Common.Tests
             WriteVersionInfo(work, new ProductVersionInfo(9, 0, 0, 100, "TrackIt", "Release1", ReleaseType.MajorRelease, 0));
             WriteVersionInfo(work, new ProductVersionInfo(0, 0, 0, 0, "TrackIt", "Release2", ReleaseType.ServicePack, 1));
             WriteVersionInfo(work, new ProductVersionInfo(8, 0, 0, 1, "TrackIt", "ReleaseX", ReleaseType.MajorRelease, 0));
-            work.Write("build.txt", "9.1.0.500\n");
+            work.Write("build.txt", buildFileText);
             FileInfo packageFile = new FileInfo(work.PathOf(@"Out\DeploymentCatalog.dat"));
 
             DeploymentCatalogPackage.PackageDeploymentCatalog(new DirectoryInfo(work.PathOf("Catalog")),
@@ -45,12 +45,13 @@ namespace TrackIt.Deployment.Common.Tests
         {
             using (Installation work = new Installation())
             {
-                DeploymentCatalogPackage package = Package(work);
+                // The build file's trailing newline is not part of the version name.
+                DeploymentCatalogPackage package = Package(work, "9.1.0.x\r\n");
 
                 ZipFile.ExtractToDirectory(package.PackageFile.FullName, work.PathOf("Unzipped"));
                 Assert.Equal(new[] { "Release1", "Release2" }, Directory.GetDirectories(work.PathOf("Unzipped")).Select(Path.GetFileName).OrderBy(n => n));
                 Assert.Equal("9.0.0.100", ProductVersionInfo.Deserialize(new FileInfo(work.PathOf(@"Unzipped\Release1\VersionInfo.xml"))).VersionNameString);
-                Assert.Equal("9.1.0.500", ProductVersionInfo.Deserialize(new FileInfo(work.PathOf(@"Unzipped\Release2\VersionInfo.xml"))).VersionNameString);
+                Assert.Equal("9.1.0.x", ProductVersionInfo.Deserialize(new FileInfo(work.PathOf(@"Unzipped\Release2\VersionInfo.xml"))).VersionNameString);
                 Assert.True(File.Exists(work.PathOf(@"Unzipped\Release2\From-Release1\Server\Nested\b.txt")));
             }
         }

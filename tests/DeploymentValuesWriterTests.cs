@@ -73,7 +73,7 @@ namespace TrackIt.Deployment.Common.Tests
                 Assert.Equal("2", trackItCfg.GetINIValue("International", "LANGID"));
                 Assert.Equal("NewShare", trackItCfg.GetINIValue("ServerLocation", "ShareName"));
                 Assert.Equal("NEWHOST", trackItCfg.GetINIValue("WebAddOn", "WebServerName"));
-                Assert.Equal("French", new INIWrapper(installation.PathOf(@"Track-It! Server\auditcfg.ini")).GetINIValue("LANG_ID", "LANG_ID"));
+                Assert.Equal("2", new INIWrapper(installation.PathOf(@"Track-It! Server\auditcfg.ini")).GetINIValue("LANG_ID", "LANG_ID"));
 
                 // Without an old WebUrl the web values are left alone.
                 values.AnonymousWebUserName = "IUSR_OTHER";
