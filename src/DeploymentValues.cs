@@ -185,24 +185,11 @@ namespace TrackIt.Deployment.Common
         /// </summary>
         public static Encoding GetEncoding(FileInfo file)
         {
-            byte[] bom = new byte[4];
-            using (FileStream stream = new FileStream(file.FullName, FileMode.Open, FileAccess.Read))
+            using (StreamReader reader = new StreamReader(file.FullName, new UTF8Encoding(false), true))
             {
-                stream.Read(bom, 0, 4);
+                reader.Peek();
+                return reader.CurrentEncoding;
             }
-
-            if (bom[0] == 0xEF && bom[1] == 0xBB && bom[2] == 0xBF)
-                return new UTF8Encoding(true);
-            if (bom[0] == 0xFF && bom[1] == 0xFE && bom[2] == 0 && bom[3] == 0)
-                return Encoding.UTF32;
-            if (bom[0] == 0xFF && bom[1] == 0xFE)
-                return Encoding.Unicode;
-            if (bom[0] == 0xFE && bom[1] == 0xFF)
-                return Encoding.BigEndianUnicode;
-            if (bom[0] == 0 && bom[1] == 0 && bom[2] == 0xFE && bom[3] == 0xFF)
-                return new UTF32Encoding(true, true);
-
-            return new UTF8Encoding(false);
         }
     }
 }
