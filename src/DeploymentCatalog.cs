@@ -25,11 +25,6 @@ namespace TrackIt.Deployment.Common
         private const string FromDirectoryTemplate = "From-{0}";
         private const string NotInstalledReleaseName = "NotInstalled";
 
-        /// <summary>
-        /// Duplicates FromDirectoryTemplate and is not read in this class.
-        /// </summary>
-        private const string ComponenUpdateRootDirectoryNamePattern = "From-{0}";
-
         private bool _isDisposed;
         private TemporaryDirectory _root;
         private List<ProductVersionInfo> _versionInfos = new List<ProductVersionInfo>();
@@ -97,8 +92,6 @@ namespace TrackIt.Deployment.Common
         /// </summary>
         public ICollection<FileInfo> GetFiles(ProductVersionInfo updateFromVersion, ProductVersionInfo updateToVersion, DeployableComponent deployableComponent)
         {
-            // The result is discarded; the same path is computed again on the next line.
-            GetAllComponentsUpdateRoot(updateFromVersion, updateToVersion);
             DirectoryInfo componentUpdateRoot = GetComponentUpdateRoot(updateFromVersion, updateToVersion, deployableComponent);
 
             Log.Info("Getting files from location={0}", componentUpdateRoot);
