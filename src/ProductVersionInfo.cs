@@ -114,16 +114,16 @@ namespace TrackIt.Deployment.Common
 
         private int NumberStringToInt(String numberString)
         {
-            int _number;
+            int number;
             if (numberString == XVersionString)
             {
-                _number = XVersionNumber;
+                number = XVersionNumber;
             }
             else
             {
-                _number = Int32.Parse(numberString);
+                number = Int32.Parse(numberString);
             }
-            return _number;
+            return number;
         }
 
 
