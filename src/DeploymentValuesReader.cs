@@ -431,7 +431,7 @@ namespace TrackIt.Deployment.Common
 
 		private void ReadSearchIndexDirectory(DeploymentValues deploymentValues)
 		{
-			deploymentValues.SearchIndexDirectory = new DirectoryInfo(XmlUtility.ReadElementText(new FileInfo(deploymentValues.SearchServiceConfigFile.FullName), "/configuration/rampComponent/section[@name='General']/DatabaseIndexLocation"));
+			deploymentValues.SearchIndexDirectory = new DirectoryInfo(XmlUtility.ReadElementText(deploymentValues.SearchServiceConfigFile, "/configuration/rampComponent/section[@name='General']/DatabaseIndexLocation"));
 		}
 
 		private void ReadDataAccessValues(DeploymentValues deploymentValues)
@@ -461,8 +461,7 @@ namespace TrackIt.Deployment.Common
 			string suffix = string.Empty;
 			if (elements.Length > 1)
 			{
-				string EnvironmentCode = elements[elements.Length - 1];
-				suffix = "_" + EnvironmentCode;
+				suffix = "_" + elements[elements.Length - 1];
 			}
 			deploymentValues.EnvironmentSuffix = suffix;
 			deploymentValues.DatabaseServerName = navigator.GetAttribute("server", string.Empty);
@@ -470,7 +469,7 @@ namespace TrackIt.Deployment.Common
 
 		private void ReadLanguageValue(DeploymentValues deploymentValues)
 		{
-			deploymentValues.LanguageName = XmlUtility.ReadAttribute(new FileInfo(deploymentValues.LocalizationConfigurationFile.FullName), @"//configuration/rampComponent/section[@name='SupportedLanguages']/defaultLanguage/text()");
+			deploymentValues.LanguageName = XmlUtility.ReadAttribute(deploymentValues.LocalizationConfigurationFile, @"//configuration/rampComponent/section[@name='SupportedLanguages']/defaultLanguage/text()");
 		}
 
 		#endregion

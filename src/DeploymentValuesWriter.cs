@@ -56,9 +56,9 @@ namespace TrackIt.Deployment.Common
 
         public void WriteDevelopmentEnvironmentValues()
         {
-                        // Deleting the PlugInRequestMonitor node turns that monitor off in
-                        // development environments.
-                        string serviceConfigFilePath = Path.Combine(_deploymentValues.ConfigurationDataDirectory.FullName, ServiceManagementRampConfigFile);
+            // Deleting the PlugInRequestMonitor node turns that monitor off in
+            // development environments.
+            string serviceConfigFilePath = Path.Combine(_deploymentValues.ConfigurationDataDirectory.FullName, ServiceManagementRampConfigFile);
 
             XmlUtility.DeleteNode
             (
@@ -298,23 +298,23 @@ namespace TrackIt.Deployment.Common
         {
             // Update the Server, Database, and database user name node attributes and the encrypted password
             XmlUtility.UpdateAttribute(
-                new FileInfo(_deploymentValues.DataAccessConfigurationFile.FullName),
+                _deploymentValues.DataAccessConfigurationFile,
                 "/configuration/rampComponent/section[@name='DatabaseConnections']/" + connectionName + "/@server",
                 _deploymentValues.DatabaseServerName);
 
             XmlUtility.UpdateAttribute(
-                new FileInfo(_deploymentValues.DataAccessConfigurationFile.FullName),
+                _deploymentValues.DataAccessConfigurationFile,
                 "/configuration/rampComponent/section[@name='DatabaseConnections']/" + connectionName + "/@database",
                 _deploymentValues.DatabaseInfo.DatabaseName);
 
             XmlUtility.UpdateAttribute(
-                new FileInfo(_deploymentValues.DataAccessConfigurationFile.FullName),
+                _deploymentValues.DataAccessConfigurationFile,
                 "/configuration/rampComponent/section[@name='DatabaseConnections']/" + connectionName + "/@user",
                 connectionUser);
 
             // All four attributes are written to the same connection node in separate file writes.
             XmlUtility.UpdateAttribute(
-                new FileInfo(_deploymentValues.DataAccessConfigurationFile.FullName),
+                _deploymentValues.DataAccessConfigurationFile,
                 "/configuration/rampComponent/section[@name='DatabaseConnections']/" + connectionName + "/@password",
                 _deploymentValues.EncryptedSystemDatabasePassword);
         }
