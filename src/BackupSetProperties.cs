@@ -57,8 +57,6 @@ namespace TrackIt.Deployment.Common
         public static BackupSetProperties Load(FileInfo location)
         {
             BackupSetProperties properties = new BackupSetProperties(location);
-            // The instance is freshly constructed and already empty, so this Clear has no effect.
-            properties.Clear();
 
             foreach (KeyValuePair<string, string> pair in PropertiesFile.Read(location))
             {
