@@ -7,7 +7,7 @@ namespace TrackIt.Deployment.Common
     /// </summary>
     public class DatabaseCredentials : ICloneable
     {
-        private bool _UseIntegratedSecurity;
+        private bool _useIntegratedSecurity;
         private string _userName;
         private string _password;
 
@@ -29,8 +29,8 @@ namespace TrackIt.Deployment.Common
         /// </summary>
         public bool UseIntegratedSecurity
         {
-            get { return _UseIntegratedSecurity; }
-            set { _UseIntegratedSecurity = value; }
+            get { return _useIntegratedSecurity; }
+            set { _useIntegratedSecurity = value; }
         }
         /// <summary>
         /// Gets or sets UserName.
