@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using TrackIt.Utility.Common;
 
 namespace TrackIt.Deployment.Common.Tests
 {
@@ -14,11 +15,11 @@ namespace TrackIt.Deployment.Common.Tests
         public const string AccountManagementConfig = @"Web Add-On\Password Reset\Account Management Service\AccountManagementService.exe.config";
         public static readonly string[] Connections = { "Reports", "Default", "System", "Search", "Configuration", "Barcode" };
 
-        public readonly DirectoryInfo Root = new DirectoryInfo(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")));
+        private readonly TemporaryDirectory _directory = TemporaryDirectory.Create();
 
-        public Installation()
+        public DirectoryInfo Root
         {
-            Root.Create();
+            get { return _directory.Directory; }
         }
 
         public static Installation Server(string versions = "Server=9.1.0.500")
@@ -77,7 +78,7 @@ namespace TrackIt.Deployment.Common.Tests
 
         public void Dispose()
         {
-            Root.Delete(true);
+            _directory.Dispose();
         }
     }
 }
